@@ -385,9 +385,9 @@ public class NewsSystem : MonoBehaviour {
 					continue;
 				}
 				if(splitted[0].CompareTo(systemLangid) == 0) {
-					foreach(NewsEntry e in entries) {
+					foreach(NewsEntry e in entriesNew) {
 						if(splitted[1].CompareTo(e.appid) == 0){
-							entries.Remove(e);
+							entriesNew.Remove(e);
 							break;
 						}
 					}

@@ -113,6 +113,7 @@ namespace Store
 			Debug.Log("IngameStore: OnInitialized - " + _controller.products.all.Length.ToString() + " items found!");
 			storeController = _controller;
 			storeExtensionProvider = _extensions;
+			appleStoreExtensionProvider = _extensions.GetExtension<IAppleExtensions> ();
 
 			if (appleStoreExtensionProvider != null)
 				appleStoreExtensionProvider.RegisterPurchaseDeferredListener (OnDeferred);
@@ -214,6 +215,14 @@ namespace Store
 		}
 
 		/// <summary>
+		/// Grants an IAP bought outside the store (e.g. through an ad) by the purchase path.
+		/// </summary>
+		/// <param name="_id">IAP id or Google sku.</param>
+		public static void OnBuy(string _id) {
+			instance.OnPurchase (_id);
+		}
+
+		/// <summary>
 		/// Sends a Restore request by public method.
 		/// </summary>
 		public static void Restore () {
@@ -223,7 +232,7 @@ namespace Store
 				return;
 			}
 			busy = true;
-			busy = false;
+			appleStoreExtensionProvider.RestoreTransactions (instance.OnTransactionsRestored);
 		}
 
 		/// <summary>
@@ -362,6 +371,12 @@ namespace Store
 		#endregion
 
 		#region public
+		/// <summary> Public key for Google billing, as configured on Awake. </summary>
+		public static string PublicKey
+		{
+			get { return instance.googleBillingFree; }
+		}
+
 		/// <summary> Sets a delegate for feedback to the game when you've bought an item. </summary>
 		public static IngameStorePurchaseDelegate PurchaseCallback
 		{

@@ -28,9 +28,16 @@ namespace Store
 		#region Unity
 		/// <summary> Setup references and variables. </summary>
 		private void Awake() {
+			this.button.onClick.AddListener (this.OnClick);
 		}
 
 		private void OnDestroy () {
+			this.button.onClick.RemoveListener (this.OnClick);
+		}
+
+		/// <summary> Sends the buy request for this button's IAP. </summary>
+		private void OnClick() {
+			IngameStore.OnBuy (this.id, this.coinButton);
 		}
 
 		private void Update() {
