@@ -15,22 +15,21 @@ public class StoreTests {
 		return scene;
 	}
 
-	private static string Text(string _name) {
+	private static GameObject Find(string _name) {
 		foreach (GameObject gameObject in EngineHost.sceneObjects) {
 			if (gameObject.name == _name) {
-				return gameObject.activeInHierarchy ? gameObject.GetComponent<Text>().text : null;
+				return gameObject;
 			}
 		}
 		return null;
 	}
 
+	private static string Text(string _name) {
+		return Active(_name) ? Find(_name).GetComponent<Text>().text : null;
+	}
+
 	private static bool Active(string _name) {
-		foreach (GameObject gameObject in EngineHost.sceneObjects) {
-			if (gameObject.name == _name) {
-				return gameObject.activeInHierarchy;
-			}
-		}
-		return false;
+		return Find(_name).activeInHierarchy;
 	}
 
 	[Fact]
