@@ -31,9 +31,9 @@ public class HeadTracker : MonoBehaviour {
 			} else if (Input.GetKey (KeyCode.RightArrow) == true) {
 				trackingEmulation.x = Mathf.Clamp (trackingEmulation.x + Time.deltaTime, -1, 1);
 			} else if (Mathf.Abs(trackingEmulation.x) > 0.01f) {
-				// Drifts back toward zero at one unit per second; below 0.01 it snaps to exactly
-				// zero so it never overshoots back and forth.
-				trackingEmulation.x += Mathf.Sign (-trackingEmulation.x) * Time.deltaTime;
+				// Drifts back toward zero at one unit per second, a step never passing zero; below
+				// 0.01 it snaps to exactly zero.
+				trackingEmulation.x += Mathf.Sign (-trackingEmulation.x) * Mathf.Clamp (Time.deltaTime, 0, Mathf.Abs (trackingEmulation.x));
 			} else {
 				trackingEmulation.x = 0.0f;
 			}
@@ -43,7 +43,7 @@ public class HeadTracker : MonoBehaviour {
 			} else if (Input.GetKey (KeyCode.DownArrow) == true) {
 				trackingEmulation.y = Mathf.Clamp (trackingEmulation.y + Time.deltaTime, -1, 1);
 			} else if (Mathf.Abs(trackingEmulation.y) > 0.01f) {
-				trackingEmulation.y += Mathf.Sign (-trackingEmulation.y) * Time.deltaTime;
+				trackingEmulation.y += Mathf.Sign (-trackingEmulation.y) * Mathf.Clamp (Time.deltaTime, 0, Mathf.Abs (trackingEmulation.y));
 			} else {
 				trackingEmulation.y = 0;
 			}

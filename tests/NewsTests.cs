@@ -14,14 +14,16 @@ public class NewsTests {
 	[Fact]
 	public void FirstStartReadsTheListForPlatformAndLocaleAndSavesBanners() {
 		string data = TestScene.NewFolder();
-		TestScene.Build(_newsUrl: TestScene.NewsServer(_moreLinks: "en|com.example.iosonly|https://play.example.com/iosonly|4\n",
-			_moreBanners: "20261201|en|com.example.iosonly|banner_a.png|2|1|0|0|0\n"), _dataPath: data, _locale: "de-DE");
+		TestScene.Build(_newsUrl: TestScene.NewsServer(_moreLinks: "en|com.example.iosonly|https://play.example.com/iosonly|4\n" +
+			"en|com.example.chess|https://play.example.com/chess|5\nen|com.example.golf|https://play.example.com/golf|6\n",
+			_moreBanners: "20261201|en|com.example.iosonly|banner_a.png|2|1|0|0|0\n20261201|en|com.example.chess|banner_b.png|3\n" +
+			"20261201|en|com.example.golf|banner_b.png|4|1|1\n"), _dataPath: data, _locale: "de-DE");
 		Ready();
-		// own app and the banner not for google left out, the German link taken, sorted by priority
-		Assert.Equal(new[] { "com.example.racer", "com.example.farm" }, NewsSystem.entries.Select(e => e.appid));
-		Assert.Equal("https://play.example.com/racer?hl=de", NewsSystem.entries[0].link);
-		Assert.Equal(2, NewsSystem.numNewNews);
-		Assert.Equal(BannerSource.saved, NewsSystem.entries[0].banner.texture.source);
+		// own app and the banners not for google (flag 0 or none) left out, the German link taken, sorted by priority
+		Assert.Equal(new[] { "com.example.chess", "com.example.racer", "com.example.farm" }, NewsSystem.entries.Select(e => e.appid));
+		Assert.Equal("https://play.example.com/racer?hl=de", NewsSystem.entries[1].link);
+		Assert.Equal(3, NewsSystem.numNewNews);
+		Assert.Equal(BannerSource.saved, NewsSystem.entries[1].banner.texture.source);
 		Assert.NotNull(NewsSystem.entries[0].banner.texture.texture);
 		Assert.Equal(new byte[] { 137, 80, 78, 71, 2 }, File.ReadAllBytes(Path.Combine(data, "banner_b.png")));
 		Assert.Contains("racer?hl=de|2|0", File.ReadAllText(Path.Combine(data, "news.sv"), Encoding.Unicode));
@@ -133,13 +135,15 @@ public class NewsTests {
 
 	[Fact]
 	public void RefreshReloadsAndASingleBannerLoadsAfterRelease() {
-		TestScene.Build(_newsUrl: TestScene.NewsServer());
+		TestScene.Build(_newsUrl: TestScene.NewsServer(_moreBanners: "20261201|en|com.example.chess|banner_a.png|2|1|1|1|1\n"));
 		Ready();
 		NewsSystem.Refresh();
 		Assert.False(NewsSystem.IsReady());
 		Ready();
 		NewsSystem.ReleaseImages();
 		Assert.All(NewsSystem.bannerTextures, t => Assert.Null(t.texture));
+		// a banner without a link: its index is past the entries
+		NewsSystem.LoadSingleBanner(2);
 		Assert.Null(NewsSystem.GetSingleBanner());
 		NewsSystem.LoadSingleBanner(1);
 		EngineHost.Frame(0.1f);

@@ -430,12 +430,12 @@ public class NewsSystem : MonoBehaviour {
 					continue;
 				} else if(mode == Mode.amazon && splitted[6][0] != '1') {
 					continue;
-				} else if(mode == Mode.samsung && splitted[7][0] != '1') {
+				} else if(mode == Mode.samsung && (splitted.Length < 8 || splitted[7][0] != '1')) {
 					continue;
-				} else if(mode == Mode.google && splitted[8][0] != '1') {
+				} else if(mode == Mode.google && (splitted.Length < 9 || splitted[8][0] != '1')) {
 					continue;
 				}
-			} else {
+			} else if(splitted.Length > 5) {
 				if(splitted[5][0] == '0') {
 					source = BannerSource.resource;
 				} else if(splitted[5][0] == '1') {
@@ -605,7 +605,7 @@ public class NewsSystem : MonoBehaviour {
 	
 	static int singleBannerIndex = -1;
 	static public void LoadSingleBanner(int _index) {
-		if(_index >= banners.Count || banners.Count < 1) {
+		if(_index >= entries.Count || entries.Count < 1) {
 			return;
 		}
 		singleBannerIndex = _index < 0 ? UnityEngine.Random.Range(0,entries.Count) : _index;
