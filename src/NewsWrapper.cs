@@ -34,7 +34,7 @@ public class NewsWrapper : MonoBehaviour
 	
 	public static void Show()
 	{
-		News.NewsSystem.Start((RequestFocus)null, new LockFocus(Lock), new OnButtonClick(OnButtonClicked), LocaManager.GetString("BUTTON_NEWS"), LocaManager.GetString("PARENTAL_BUTTON"), 
+		News.NewsSystem.Start(null, Lock, OnButtonClicked, LocaManager.GetString("BUTTON_NEWS"), LocaManager.GetString("PARENTAL_BUTTON"), 
 			LocaManager.GetString("PARENTAL_INFO"), LocaManager.GetString("PARENTAL_CONFIRM"), LocaManager.GetString("NEWS_HEADER"));
 	}
 
