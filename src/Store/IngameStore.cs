@@ -192,11 +192,9 @@ namespace Store
 				Debug.LogError("IngameStore: still busy on buy!");
 				return false;
 			}
-			string sku = string.Empty;
 
 			for (int i = 0; i < instance.items.Length; i++) {
 				if (string.Equals (instance.items [i].id, _id)) {
-					sku = instance.items [i].skuWindows;
 					if (instance.items [i].amount > 0) {
 						Debug.LogError ("IngameStore: item \"" + _id + "\" allready bought!");
 						return false;
@@ -524,7 +522,7 @@ namespace Store
 					this.items [i].state = IapState.hidden;
 				} else {
 					instance.items [i].state = IapState.available;
-					decimal val = new decimal(0);
+					decimal val = 0;
 					for (int k = 0; k < items.Length; k++) {
 						if (items[k].type != IapType.iap)
 							continue;
