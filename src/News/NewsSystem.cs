@@ -124,8 +124,8 @@ public class NewsSystem : MonoBehaviour {
 		if(!loaded) {
 			dateNews = 0;
 			entries = new List<NewsEntry>();
-			TextAsset _asset = Resources.Load("news_cache/news") as TextAsset;
-			UpdateData(_asset.text, BannerSource.resource);
+			TextAsset asset = Resources.Load("news_cache/news") as TextAsset;
+			UpdateData(asset.text, BannerSource.resource);
 		}
 
 		if(Application.internetReachability == NetworkReachability.NotReachable) {
